@@ -1,0 +1,17 @@
+using Example;
+using Xunit;
+
+// the mod keeps static state
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	// starts the mod as the example does, before a test method that calls a patched method is compiled
+	public abstract class ModTest
+	{
+		protected ModTest()
+		{
+			Program.start("../../../..");
+		}
+	}
+}
