@@ -40,6 +40,17 @@ namespace Example
 		{
 			start(".");
 			showTabs();
+			showSettings();
+		}
+
+		// the game's save (Saving) or load (LoadingVars) of one object's node, a new one when none is given
+		public static XmlElement scribe(LoadSaveMode mode, Action exposeData, XmlElement node = null)
+		{
+			Scribe.mode = mode;
+			Scribe.node = node ?? new XmlDocument().CreateElement("thing");
+			exposeData();
+			Scribe.mode = LoadSaveMode.Inactive;
+			return Scribe.node;
 		}
 
 		private static void showTabs()
@@ -52,6 +63,34 @@ namespace Example
 			Console.WriteLine("shelf: " + tabs(building.GetInspectTabs()));
 			Console.WriteLine("stockpile: " + tabs(zone.GetInspectTabs()));
 			Console.WriteLine("steel: " + tabs(item.GetInspectTabs()));
+		}
+
+		private static void showSettings()
+		{
+			Map map = new Map();
+			Building_Storage building = new Building_Storage(map, new IntVec3(0, 0, 0), new IntVec3(2, 0, 0)) { def = shelf };
+			Zone_Stockpile zone = new Zone_Stockpile(map, new IntVec3(10, 0, 0), new IntVec3(11, 0, 0));
+			InspectTabBase tab = building.GetInspectTabs().Last();
+			Find.Selector.SingleSelectedObject = building;
+			Console.WriteLine("\n== The shelf's tab while the user drags its sliders to 0.437, 4.6, 0.5 and 13");
+			Listing_Standard.dragged[0] = 0.437f;
+			Listing_Standard.dragged[1] = 4.6f;
+			Listing_Standard.dragged[2] = 0.5f;
+			Listing_Standard.dragged[3] = 13f;
+			tab.DoTabGUI();
+			Console.WriteLine("\n== The same tab drawn again, then its update");
+			tab.DoTabGUI();
+			tab.TabUpdate();
+			XmlElement saved = scribe(LoadSaveMode.Saving, building.ExposeData);
+			Console.WriteLine("\n== The shelf saved: " + saved.OuterXml);
+			Building_Storage loaded = new Building_Storage(null);
+			scribe(LoadSaveMode.LoadingVars, loaded.ExposeData, saved);
+			Console.WriteLine("== Loaded into a new shelf, then saved again: " + scribe(LoadSaveMode.Saving, loaded.ExposeData).OuterXml);
+			StorageSettingsClipboard.Copy(building.slotGroup.Settings);
+			StorageSettingsClipboard.PasteInto(zone.slotGroup.Settings);
+			Console.WriteLine("\n== The stockpile's tab after the shelf's settings are copied and pasted into it");
+			Find.Selector.SingleSelectedObject = zone;
+			tab.DoTabGUI();
 		}
 
 		private static string tabs(System.Collections.Generic.IEnumerable<InspectTabBase> tabs)
