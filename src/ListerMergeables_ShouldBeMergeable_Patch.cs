@@ -25,7 +25,7 @@ namespace StorageTweaks
 			if (data.mergingDelay > 0)
 			{
 				// если таймер никогда (пока топор не выбьется), то всегда ждем
-				if (data.mergingDelay == 13 || data.lastMergingTick > Find.TickManager.TicksGame + data.mergingDelay * 60)
+				if (data.mergingDelay == 13 || data.lastMergingTick > Find.TickManager.TicksGame)
 				{
 					__result = false;
 				} else

@@ -168,6 +168,18 @@ namespace StorageTweaks
 			storagePriorities.Clear();
 		}
 
+		// исполняется перед поиском склада: временно переставляем приоритеты складов
+		[HarmonyPrefix]
+		public static void TryFindBestBetterStoreCellFor_Prefix(Thing t, Map map, ref StoragePriority currentPriority)
+		{
+			StoragePriority held = updateStoragePriorities(t, map);
+			// пока идёт таймер локального склада, вещь из него не уносим
+			if (held != StoragePriority.Normal && held > currentPriority)
+			{
+				currentPriority = held;
+			}
+		}
+
 		// исполняется после выполнения оригинального метода
 		[HarmonyPostfix]
 		public static void TryFindBestBetterStoreCellFor_Postfix(ref bool __result, Thing t, Map map, ref IntVec3 foundCell)

@@ -1,4 +1,6 @@
 using Example;
+using StorageTweaks;
+using Verse;
 using Xunit;
 
 // the mod keeps static state
@@ -12,6 +14,11 @@ namespace Tests
 		protected ModTest()
 		{
 			Program.start("../../../..");
+		}
+
+		protected static StorageTweaksData data(ISlotGroupParent store)
+		{
+			return StorageTweaks.StorageTweaks.registry.data(store);
 		}
 	}
 }

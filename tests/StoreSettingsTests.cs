@@ -13,11 +13,6 @@ namespace Tests
 {
 	public class StoreSettingsTests : ModTest
 	{
-		private static StorageTweaksData data(ISlotGroupParent store)
-		{
-			return StorageTweaks.StorageTweaks.registry.data(store);
-		}
-
 		private static float[] values(ISlotGroupParent store)
 		{
 			return new[] { data(store).haulThreshold, data(store).storageLimit, data(store).localStorage, data(store).mergingDelay };
