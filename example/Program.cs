@@ -1,6 +1,7 @@
 // The game's part, which cannot run here: from the repo root it loads the mod as the game does at
 // startup, builds a small map and prints what the mod shows or changes there.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -221,7 +222,7 @@ namespace Example
 			Console.WriteLine("never: " + ListerMergeables.ShouldBeMergeable(stack) + "; 30 loose steel: " + ListerMergeables.ShouldBeMergeable(put(map, 30, 5, 5)));
 		}
 
-		private static string tabs(System.Collections.Generic.IEnumerable<InspectTabBase> tabs)
+		private static string tabs(IEnumerable<InspectTabBase> tabs)
 		{
 			return tabs.Any() ? string.Join(", ", tabs.Select(t => t.GetType().Name + " \"" + t.labelKey.Translate() + "\"")) : "(none)";
 		}
