@@ -62,6 +62,12 @@ namespace Example
 			return store;
 		}
 
+		// a shelf of `width` cells in a row from (0, 0), taking steel
+		public static Building_Storage newShelf(Map map, int width)
+		{
+			return takingSteel(new Building_Storage(map, row(0, 0, width)) { def = shelf });
+		}
+
 		public static Thing put(Map map, int count, int x, int z)
 		{
 			Thing thing = new Thing { def = steel, stackCount = count, Position = new IntVec3(x, 0, z), Map = map };
@@ -147,7 +153,7 @@ namespace Example
 		private static void showFillLimit()
 		{
 			Map map = new Map();
-			Building_Storage building = takingSteel(new Building_Storage(map, row(0, 0, 2)) { def = shelf });
+			Building_Storage building = newShelf(map, 2);
 			takingSteel(new Zone_Stockpile(map, row(10, 0, 2)));
 			Thing stored = put(map, 60, 0, 0);
 			Thing loose = put(map, 30, 3, 0);
@@ -164,7 +170,7 @@ namespace Example
 		private static void showHaulThreshold()
 		{
 			Map map = new Map();
-			Building_Storage building = takingSteel(new Building_Storage(map, row(0, 0, 4)) { def = shelf });
+			Building_Storage building = newShelf(map, 4);
 			takingSteel(new Zone_Stockpile(map, row(10, 0, 2)));
 			put(map, 75, 0, 0);
 			Thing stored = put(map, 25, 1, 0);
@@ -183,7 +189,7 @@ namespace Example
 		private static void showLocalStorage()
 		{
 			Map map = new Map();
-			Building_Storage building = takingSteel(new Building_Storage(map, row(0, 0, 2)) { def = shelf });
+			Building_Storage building = newShelf(map, 2);
 			takingSteel(new Zone_Stockpile(map, row(4, 3, 2)));
 			Zone_Stockpile preferred = takingSteel(new Zone_Stockpile(map, row(20, 0, 2)));
 			Thing near = put(map, 30, 3, 3);
@@ -207,7 +213,7 @@ namespace Example
 		private static void showMergingDelay()
 		{
 			Map map = new Map();
-			Building_Storage building = takingSteel(new Building_Storage(map, row(0, 0, 2)) { def = shelf });
+			Building_Storage building = newShelf(map, 2);
 			Thing stack = put(map, 30, 0, 0);
 			Console.WriteLine("\n== Merging delay: may the 30 steel on the shelf be merged?");
 			Console.WriteLine("no delay: " + ListerMergeables.ShouldBeMergeable(stack));

@@ -10,11 +10,6 @@ namespace Tests
 {
 	public class StoreRulesTests : ModTest
 	{
-		private static Building_Storage newShelf(Map map, int width)
-		{
-			return takingSteel(new Building_Storage(map, row(0, 0, width)) { def = shelf });
-		}
-
 		[Fact]
 		public void fillLimitCutsTheHaulAndPassesAFullShelf()
 		{
