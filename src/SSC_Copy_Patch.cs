@@ -21,7 +21,7 @@ namespace StorageTweaks
 			// если выделенный склад, который копирует настройки, действительно существует, то запишем настройки таковых в склад временного позабывания настроек
 			if (s.owner is ISlotGroupParent)
 			{
-				storedSettings = Settings(s);
+				storedSettings = Settings(s).Copy();
 			}
 		}
 

@@ -94,8 +94,9 @@ namespace Tests
 			Assert.Equal(new float[] { 0.5f, 0.5f, 2, 3 }, values(zone));
 			StorageTweaks.StorageTweaks.registry.replace(building, new StorageTweaksData(0.25f, 0.75f, 4, 6, 0, 0));
 			StorageSettingsClipboard.Copy(building.slotGroup.Settings);
+			data(building).storageLimit = 0.1f;
 			StorageSettingsClipboard.PasteInto(zone.slotGroup.Settings);
-			Assert.Equal(values(building), values(zone));
+			Assert.Equal(new float[] { 0.25f, 0.75f, 4, 6 }, values(zone));
 			data(zone).mergingDelay = 1;
 			Assert.Equal(6, data(building).mergingDelay);
 		}
