@@ -108,7 +108,7 @@ namespace StorageTweaks
 			{
 				if (list[i].Settings.AllowedToAccept(thing))
 				{
-					StoragePriority num = StoragePriority.Normal;
+					StoragePriority priority = StoragePriority.Normal;
 					StorageTweaksData data = StorageTweaks.registry.data(list[i].parent);
 					if (StorageTweaksUtility.thingAlreadyInStorage(thing, list[i]))
 					{
@@ -119,7 +119,7 @@ namespace StorageTweaks
 							// at Important, so it is not hauled away.
 							if (data.lastStoredTick > Find.TickManager.TicksGame)
 							{
-								num = StoragePriority.Important;
+								priority = StoragePriority.Important;
 								result = StoragePriority.Important;
 							} else
 							{
@@ -130,17 +130,17 @@ namespace StorageTweaks
 					{
 						// Checks run in order (limit, then threshold, then local); the first one
 						// that leaves Normal wins.
-						num = applyByStorageLimit(thing, list[i], data);
-						num = (num == StoragePriority.Normal) ? applyByThreshold(thing, list[i], data) : num;
-						num = (num == StoragePriority.Normal) ? applyByLocal(thing, list[i], data) : num;
+						priority = applyByStorageLimit(thing, list[i], data);
+						priority = (priority == StoragePriority.Normal) ? applyByThreshold(thing, list[i], data) : priority;
+						priority = (priority == StoragePriority.Normal) ? applyByLocal(thing, list[i], data) : priority;
 					}
 					// если приоритет изменён, то запомним прежний и временно установим новый
-					if (num != StoragePriority.Normal)
+					if (priority != StoragePriority.Normal)
 					{
 						// Add throws on a duplicate key, so the dictionary must be empty before
 						// each pass.
 						storagePriorities.Add(list[i], list[i].Settings.Priority);
-						stupidSetPriorityChecksWorkaround(list[i], num);
+						stupidSetPriorityChecksWorkaround(list[i], priority);
 					}
 				}
 			}
