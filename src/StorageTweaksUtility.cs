@@ -25,13 +25,13 @@ namespace StorageTweaks
 		public static int storedOfThing(Thing thing, SlotGroup storage)
 		{
 			int result = 0;
-			foreach (var cell in storage.HeldThings)
+			foreach (var held in storage.HeldThings)
 			{
 				// Matches by def only, so stacks of different quality or material still count
 				// together.
-				if(thing.def == cell.def)
+				if(thing.def == held.def)
 				{
-					result += cell.stackCount;
+					result += held.stackCount;
 				}
 			}
 
